@@ -80,6 +80,7 @@ namespace KNmPnndeBD.Tests
                 object ownerData = null;
                 object prms = DBNull.Value;
                 Assert.Equal("dsp|select 1|", client.AS_GetRecords("dsp", -1, out recsOut, 0, "select 1", ref prms, ref ownerData));
+                Assert.Equal(1, recsOut);
                 Assert.Equal("", prms);
                 prms = "x";
                 Assert.Equal("dsp|select 1|x", client.AS_GetRecords("dsp", -1, out recsOut, 0, "select 1", ref prms, ref ownerData));
