@@ -40,6 +40,11 @@ namespace KNmPnndeBD.Tests
 
         public void Dispose()
         {
+            StopServer();
+        }
+
+        void StopServer()
+        {
             server.Kill();
             server.WaitForExit();
         }
@@ -137,7 +142,7 @@ namespace KNmPnndeBD.Tests
         {
             using (var client = Connect("ana"))
             {
-                Dispose();
+                StopServer();
                 StartServer();
                 object dataOut;
                 string error;
