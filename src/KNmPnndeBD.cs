@@ -117,19 +117,11 @@ namespace KNmPnndeBD
                     return result;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The server may have applied the delta before the reply was lost, so it is not sent again.
                 InicializaServer();
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                //Es obligatorio esta condicional porque VB6 no maneja null
-                if (result == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return result;
-                }
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -585,15 +577,11 @@ namespace KNmPnndeBD
 
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The statement may have run on the server before the reply was lost, so it is not run again.
                 InicializaServer();
-                object[] pIN = (object[])pDataIN;
-                object[] pOUT;
-                int result = com.EjecutarSQL(pIN, out pOUT, out pStError);
-                pDataOUT = pOUT;
-
-                return result;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -138,15 +138,25 @@ namespace KNmPnndeBD.Tests
         }
 
         [Fact]
-        public void EjecutarSQL_AfterServerRestart_ReplaysLogin()
+        public void AfterServerRestart_ReplaysLoginAndSendsNoWriteTwice()
         {
-            using (var client = Connect("ana"))
+            using (var reader = Connect("ana"))
+            using (var saver = Connect("ana"))
+            using (var sql = Connect("ana"))
             {
                 StopServer();
                 StartServer();
-                object dataOut;
+                int recsOut, errorCount;
+                object ownerData = null, prms = "x", dataOut;
                 string error;
-                Assert.Equal(0, client.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+                Assert.Equal("dsp|select 1|x", reader.AS_GetRecords("dsp", -1, out recsOut, 0, "select 1", ref prms, ref ownerData));
+                Assert.Equal("ana", ownerData);
+
+                // Mono reports the lost connection as a timeout, after which a write may have run on the server.
+                Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(() => saver.AS_ApplyUpdates("dsp", "delta", 0, out errorCount, ref ownerData)).Message);
+                Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error)).Message);
+                Assert.Equal(DBNull.Value, saver.AS_ApplyUpdates("dsp", "delta", 0, out errorCount, ref ownerData));
+                Assert.Equal(0, sql.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
                 Assert.Equal(new object[] { "ana", "select 1" }, (object[])dataOut);
             }
         }
