@@ -73,8 +73,10 @@ namespace KNmPnndeBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Each call replaces the channel. The previous channel held in com is not closed here.
+            // Each call replaces the channel. The previous channel held in com is aborted, since it
+            // may be faulted.
             var serviceWrapper = new ServiceWrapper<IAppServerService>(valueA, valueB);
+            if (com != null) (com as IClientChannel).Abort();
             com = serviceWrapper.Channel;
         }
 
