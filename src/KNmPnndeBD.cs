@@ -15,7 +15,7 @@ namespace KNmPnndeBD
         /// Keeps both values so that InicializaServer can build the same channel again after the
         /// connection is lost.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
@@ -39,8 +39,8 @@ namespace KNmPnndeBD
         object g_data_in = null, g_data_out = null;
         string g_Txterror = null;
 
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_service;
 
         /// <summary>
         /// Shown to the client in place of the transport's own text for timeouts and lost
@@ -58,7 +58,7 @@ namespace KNmPnndeBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
 
             // A login result of 1 is treated as failure and raised to the COM client with the
             // server's error text. A communication or timeout failure inside ProgramLogin returns
@@ -68,14 +68,14 @@ namespace KNmPnndeBD
 
         #region Implemented Methods
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
 
             // Each call replaces the channel. The previous channel held in com is aborted, since it
             // may be faulted.
-            var serviceWrapper = new ServiceWrapper<IAppServerService>(valueA, valueB);
+            var serviceWrapper = new ServiceWrapper<IAppServerService>(server, service);
             if (com != null) (com as IClientChannel).Abort();
             com = serviceWrapper.Channel;
         }
