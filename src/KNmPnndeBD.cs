@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KNmPnndeBD.ServiceReference;
@@ -148,7 +147,7 @@ namespace KNmPnndeBD
             object[] prm;
             // Anything that is not already an array is wrapped in a one-element array. For
             // example, a single string "x" becomes { "x" }.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 prm = (object[])Params;
             }
@@ -503,9 +502,7 @@ namespace KNmPnndeBD
             {
                 object[] data_in = (object[])pDataIN;
 
-                int result = com.GenerarRMT(data_in);
-
-                return result;
+                return com.GenerarRMT(data_in);
             }
             catch (FaultException e)
             {
